@@ -76,8 +76,9 @@ public class DataManager : BaseDataManager {
 		// Keeps the best star result, so replaying with fewer stars never lowers it.
 		persistentObject.starsLevels [currentLevelNormal] = Mathf.Max (place, persistentObject.starsLevels [currentLevelNormal]);
 		// Unlocks the next flat index, which is the first level of the next pack after a pack's
-		// last level.
-		persistentObject.unlockLevels [currentLevelNormal + 1] = true;
+		// last level; the last level of the last pack has none.
+		if (currentLevelNormal + 1 < globablTotalLevels)
+			persistentObject.unlockLevels [currentLevelNormal + 1] = true;
 
 		AnalyticsManager.Instance.SendEventHit ("LevelComplete", "Pack" + currentPack, "Level"+currentLevel, place);
 	}

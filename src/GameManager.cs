@@ -1,0 +1,14 @@
+public class GameManager : CustomUnitySingletonPersistent<GameManager> {
+
+	public enum GameType {
+		Android,
+		iOS,
+		Web,
+	}
+
+	public GameType gameType;
+
+	public string gameTypeName {
+		get { return gameType.ToString(); }
+	}
+}

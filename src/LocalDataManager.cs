@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class LocalDataManager : CustomUnitySingletonPersistent<LocalDataManager> {
+
+	public LocalDataObject localData;
+	// The bundled copy of each worksheet's JSON, by worksheet index.
+	public string[] localDataStrings;
+
+	public string bundleId;
+	public string bundleVersion;
+
+	public string spreadsheetId;
+	public string spreadsheetPass;
+
+	protected override void CustomAwake()
+	{
+		// Each worksheet is parsed into localData as its result comes.
+		GoogleSpreadsheetUtils.getDataFromSpreadsheet(this, 0, "Settings", spreadsheetId, spreadsheetPass, result =>
+		{
+			GoogleSpreadsheetUtils.parseArrayDataToObject(localData, result.responseString);
+		});
+		GoogleSpreadsheetUtils.getDataFromSpreadsheet(this, 1, "AdCodes", spreadsheetId, spreadsheetPass, result =>
+		{
+			GoogleSpreadsheetUtils.parseArrayDataToObject2(localData, result.responseString);
+		});
+		GoogleSpreadsheetUtils.getDataFromSpreadsheet(this, 2, "ItemPrices", spreadsheetId, spreadsheetPass, result =>
+		{
+			GoogleSpreadsheetUtils.parseArrayDataToList2(ref localData.localItemsSettings.carSkinsPrices, result.responseString);
+		});
+	}
+}
