@@ -25,7 +25,7 @@ public class JobTests : SceneTest
 		click("Left", "Left");
 		Assert.False(active("LockedCar"));
 		Assert.True(active("Buy"));
-		Assert.Equal("Buy for 60", find("BuyLabel").GetComponent<UnityEngine.UI.Text>().text);
+		Assert.Equal("Buy for 60", label("BuyLabel"));
 	}
 
 	[Fact]
@@ -62,10 +62,10 @@ public class JobTests : SceneTest
 		Assert.False(active("Spot1"));
 
 		GameScene.Wait(1);
-		Assert.Equal("1:30", find("TimeLabel").GetComponent<UnityEngine.UI.Text>().text);
+		Assert.Equal("1:30", label("TimeLabel"));
 		GameScene.Drive(0, 50);
 		GameScene.Wait(1.5f);
-		Assert.Equal("1:28", find("TimeLabel").GetComponent<UnityEngine.UI.Text>().text);
+		Assert.Equal("1:28", label("TimeLabel"));
 	}
 
 	[Fact]
@@ -106,7 +106,7 @@ public class JobTests : SceneTest
 		hud.levelTime = 89.9f;
 		GameScene.Wait(0.2f);
 		Assert.True(active("HitContinue"));
-		Assert.Equal("Time over", find("Title").GetComponent<UnityEngine.UI.Text>().text);
+		Assert.Equal("Time over", label("Title"));
 		Assert.True(active("ContinueForFree"));
 		Advertisement.gameId = null;
 		GameScene.Wait(0.1f);

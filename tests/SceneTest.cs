@@ -50,6 +50,8 @@ public abstract class SceneTest : IDisposable
 
 	protected static GameObject find(string name) => Engine.AllObjects().First(go => go.name == name);
 
+	protected static string label(string name) => find(name).GetComponent<UnityEngine.UI.Text>().text;
+
 	protected static bool active(string name) => Engine.AllObjects().Any(go => go.name == name && go.activeInHierarchy);
 
 	protected static void click(params string[] names)
