@@ -64,7 +64,7 @@ public class DataManager : BaseDataManager {
 			int temp = 0;
 			// Stars count only for unlocked levels.
 			for (int i = 0; i < totalLevels; i++) {
-				if (persistentObject.unlockLevels [i])
+				if (isLevelActive (i / levelsPerPack, i % levelsPerPack))
 					temp += persistentObject.starsLevels [i];
 			}
 
@@ -125,8 +125,7 @@ public class DataManager : BaseDataManager {
 
 	public void setLastLevel () {
 
-		// Only the highest active pack is searched; if none of its levels is unlocked, the current
-		// pack and level stay as they were.
+		// From the highest active pack down, the last unlocked level becomes the current one.
 		for (int i = maxPacks-1; i >= 0; i --) {
 			if (isPackActive (i)) {
 				
@@ -134,11 +133,9 @@ public class DataManager : BaseDataManager {
 					if (isLevelActive (i, ii)) {
 						currentPack = i;
 						currentLevel = ii;
-						break;
+						return;
 					}
 				}
-
-				break;
 			}
 		}
 

@@ -83,6 +83,7 @@ public class Garage : CustomUnitySingleton<Garage> {
     void mUpdate()
     {
         DataManager.Instance.currentCar = carIndex;
+        camera.SetTarget(carsArray[carIndex].transform);
 
         leftButton.SetActive(carIndex != 0);
         rightButton.SetActive(carIndex != carsArray.Length - 1);

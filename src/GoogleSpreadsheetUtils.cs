@@ -111,18 +111,20 @@ public static class GoogleSpreadsheetUtils
 
 				Newtonsoft.Json.JsonConvert.PopulateObject(arrayData, containerDataCollection);
 
-				array = new LocalDataObject.LocalItemsSettings.ItemPrices[containerDataCollection.container.Length];
+				// Filled apart and only then handed on, so a cell that is not a number keeps the old prices.
+				var prices = new LocalDataObject.LocalItemsSettings.ItemPrices[containerDataCollection.container.Length];
 
 				for (int i = 0; i < containerDataCollection.container.Length; i++)
 				{
 
-					array[i] = new LocalDataObject.LocalItemsSettings.ItemPrices()
+					prices[i] = new LocalDataObject.LocalItemsSettings.ItemPrices()
 					{
 						name = containerDataCollection.container[i].key,
 						priceCoins = int.Parse(containerDataCollection.container[i].value1),
 						priceDiamonds = int.Parse(containerDataCollection.container[i].value2)
 					};
 				}
+				array = prices;
 			}
 			catch
 			{
@@ -314,7 +316,7 @@ public static class GoogleSpreadsheetUtils
 			DataManager.Instance.persistentObject.localDataStrings.AddAt(indexString, result.responseString);
 		}
 		else
-		if (null != DataManager.Instance.persistentObject.localDataStrings && DataManager.Instance.persistentObject.localDataStrings.Count > 0)
+		if (null != DataManager.Instance.persistentObject.localDataStrings && DataManager.Instance.persistentObject.localDataStrings.Count > indexString)
 		{
 			result.responseString = DataManager.Instance.persistentObject.localDataStrings[indexString];
 		}
@@ -344,8 +346,8 @@ public static class GoogleSpreadsheetUtils
 	}
 
 	/// <summary>
-	/// Polls each frame until every queued request is done; the result keeps the status of the last
-	/// one checked.
+	/// Polls each frame until every queued request is done and removed; the result keeps the first
+	/// error, if any.
 	/// </summary>
 	private static IEnumerator onEndLoad(System.Action<GetDataResult> endAction)
 	{
@@ -363,12 +365,11 @@ public static class GoogleSpreadsheetUtils
 					isLoading = true;
 					break;
 				}
-                else if (!checkLoadedWWW(result, loadQueue[i], 0.0f))
+                else if (result.status == GetDataResult.EndStatus.SUCCESS && !checkLoadedWWW(result, loadQueue[i], 0.0f))
                 {
                     loadQueue.RemoveAt(i);
-                    // On a failed request it breaks early without setting isLoading, so the loop
-                    // ends and any unchecked entries stay in the queue.
-                    break;
+                    // A failed request keeps its error while the others are still waited for.
+                    continue;
                 }
                 loadQueue.RemoveAt(i);
 			}

@@ -41,11 +41,11 @@ public class UserInterface : CustomUnitySingleton<UserInterface> {
 
 	public void changeScreen(ScreenName screen, GameObject firstPanel = null, Action endAction = null) {
 		AnalyticsManager.Instance.changeScreen("_subscreen_" + screen);
-		// Held until setBasePanel runs, which then opens it over the base.
-		screenFirstPanel = firstPanel;
-		setTouchInput(false);
 		// While a transition runs, further screen requests are ignored.
 		if(!transitionActive) {
+			// Held until setBasePanel runs, which then opens it over the base.
+			screenFirstPanel = firstPanel;
+			setTouchInput(false);
 			transitionActive = true;
 			transitionPanel.startTransition(()=> {
 				setTouchInput(true);

@@ -247,6 +247,14 @@ public class JobTests : SceneTest
 		Assert.Equal(3, data.maxPacks);
 		Assert.Equal("7", localData.getUnityAdsId);
 		Assert.Equal(2, localData.localItemsSettings.carSkinsPrices.Single().priceDiamonds);
+
+		// Fewer stored strings than worksheets: the others come from the bundled ones.
+		newScene();
+		progress.localDataStrings.Add("[{\"key\":\"gameUpdateLevel\",\"value\":\"1\"}]");
+		LocalDataManager.Instance.localData.unityAdsId = null;
+		GameScene.Wait(21);
+		Assert.Equal(3, data.maxPacks);
+		Assert.Equal("1000001", LocalDataManager.Instance.localData.getUnityAdsId);
 	}
 
 	[Fact]

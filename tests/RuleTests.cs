@@ -28,7 +28,7 @@ public class RuleTests : SceneTest
 		progress.starsLevels[8] = 3;
 		progress.starsLevels[0] = 3;
 		progress.starsLevels[1] = 2;
-		Assert.Equal(3, data.totalStars);
+		Assert.Equal(6, data.totalStars);
 		data.unlockLevel(1, 2);
 		Assert.Equal(0, progress.starsLevels[8]);
 	}
@@ -95,6 +95,7 @@ public class RuleTests : SceneTest
 	{
 		ui.transitionActive = true;
 		ui.changeScreen(ScreenName.Game);
+		Assert.True(UnityEngine.EventSystems.EventSystem.current.enabled);
 		Assert.True(onScreen(ScreenName.Garage));
 		Assert.False(onScreen(ScreenName.Game));
 		ui.transitionActive = false;
@@ -124,6 +125,9 @@ public class RuleTests : SceneTest
 		Assert.Equal(("A", "a.png", "gp", "it"), (thumbs[0].name, thumbs[0].thumb, thumbs[0].link.googlePlay, thumbs[0].link.iTunes));
 		GoogleSpreadsheetUtils.parseArrayDataToList(ref thumbs, "[{\"name\":");
 		Assert.Equal("A", thumbs.Single().name);
+		var prices = new[] { new LocalDataObject.LocalItemsSettings.ItemPrices { priceDiamonds = 5 } };
+		GoogleSpreadsheetUtils.parseArrayDataToList2(ref prices, "[{\"key\":\"Car0\",\"value1\":\"\",\"value2\":\"2\"}]");
+		Assert.Equal(5, prices.Single().priceDiamonds);
 
 		var dictionary = new Dictionary<string, Dictionary<string, string>>();
 		GoogleSpreadsheetUtils.parseArrayDataToDictionary(dictionary, "[{\"Key\":\"\",\"en\":\"\",\"de\":\"\"},{\"Key\":\"play\",\"en\":\"Play\",\"de\":\"Spielen\"}]");
@@ -138,6 +142,7 @@ public class RuleTests : SceneTest
 		GoogleSpreadsheetUtils.onEndLoadData(LocalDataManager.Instance, r => result = r);
 		GameScene.Wait(0.1f);
 		Assert.Equal(GoogleSpreadsheetUtils.GetDataResult.EndStatus.ERROR, result.status);
+		Assert.Empty(GoogleSpreadsheetUtils.loadQueue);
 	}
 
 	[Fact]
