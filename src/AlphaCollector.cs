@@ -35,11 +35,11 @@ public class AlphaCollector : MonoBehaviour
 		set
 		{
 			_alpha = value;
-			foreach (var materrial in materialsDictionary.Keys)
+			foreach (var material in materialsDictionary.Keys)
 			{
 				// Scales each baseline, so alpha 0.5 on a material at 0.8 gives 0.4, and 1
 				// restores it.
-				setAlphaMaterial(materrial, materialsDictionary[materrial]*value);
+				setAlphaMaterial(material, materialsDictionary[material]*value);
 			}
 		}
 	}

@@ -9,7 +9,7 @@ public class DataManager : BaseDataManager {
 	/// </summary>
 	public const int globalMaxPacks = 4;
 	public const int levelsPerPack = 6;
-	public const int globablTotalLevels = 24; 
+	public const int globalTotalLevels = 24; 
 
 	internal int currentCar = 0;
 	internal int currentLevel = 0;
@@ -77,7 +77,7 @@ public class DataManager : BaseDataManager {
 		persistentObject.starsLevels [currentLevelNormal] = Mathf.Max (place, persistentObject.starsLevels [currentLevelNormal]);
 		// Unlocks the next flat index, which is the first level of the next pack after a pack's
 		// last level; the last level of the last pack has none.
-		if (currentLevelNormal + 1 < globablTotalLevels)
+		if (currentLevelNormal + 1 < globalTotalLevels)
 			persistentObject.unlockLevels [currentLevelNormal + 1] = true;
 
 		AnalyticsManager.Instance.SendEventHit ("LevelComplete", "Pack" + currentPack, "Level"+currentLevel, place);

@@ -5,8 +5,8 @@ public class PersistentObjectData {
 
 	public int diamonds;
 	public bool analyticsUserType;
-	public bool[] unlockLevels = new bool[DataManager.globablTotalLevels];
-	public int[] starsLevels = new int[DataManager.globablTotalLevels];
+	public bool[] unlockLevels = new bool[DataManager.globalTotalLevels];
+	public int[] starsLevels = new int[DataManager.globalTotalLevels];
 	// A slot for each car of the garage.
 	public bool[] boughtCars = new bool[20];
 	// The last worksheets read from the sheet service, by worksheet index.

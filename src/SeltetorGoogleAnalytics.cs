@@ -43,7 +43,7 @@ public class SeltetorGoogleAnalytics : PersistentLocalSingleton<SeltetorGoogleAn
 
 	// error cache
 	private string prevExceptionLogString = string.Empty;
-	private string prevExceptionStrackTrace = string.Empty;
+	private string prevExceptionStackTrace = string.Empty;
 
 	//get UTC timestamp (Unix time)
 	private int getPOSIXTime()
@@ -216,12 +216,12 @@ public class SeltetorGoogleAnalytics : PersistentLocalSingleton<SeltetorGoogleAn
 			gua.cancelHit();
 
 			// next is equal message cache check
-			if (!prevExceptionLogString.Equals(logString) || !prevExceptionStrackTrace.Equals(stackTrace))
+			if (!prevExceptionLogString.Equals(logString) || !prevExceptionStackTrace.Equals(stackTrace))
 				gua.sendExceptionHit ("(" + type.ToString() + ")"+ logString + ":\n" + stackTrace, nonFinal);
 
 			// Stored with null mapped to empty so the Equals calls above never run on null.
 			prevExceptionLogString = (logString ?? string.Empty);
-			prevExceptionStrackTrace = (stackTrace ?? string.Empty);
+			prevExceptionStackTrace = (stackTrace ?? string.Empty);
 
 		}
 	}
