@@ -61,14 +61,14 @@ public class DataManager : BaseDataManager {
 
 	public decimal totalStars {
 		get {
-			int temp = 0;
+			int stars = 0;
 			// Stars count only for unlocked levels.
 			for (int i = 0; i < totalLevels; i++) {
 				if (isLevelActive (i / levelsPerPack, i % levelsPerPack))
-					temp += persistentObject.starsLevels [i];
+					stars += persistentObject.starsLevels [i];
 			}
 
-			return temp;
+			return stars;
 		}
 	}
 

@@ -99,7 +99,7 @@ public static class GoogleSpreadsheetUtils
 		}
 	}
 
-	public static void parseArrayDataToList2(ref LocalDataObject.LocalItemsSettings.ItemPrices[] array, string arrayData)
+	public static void parseArrayDataToPriceList(ref LocalDataObject.LocalItemsSettings.ItemPrices[] array, string arrayData)
 	{
 		if (!string.IsNullOrEmpty(arrayData))
 		{
@@ -165,7 +165,7 @@ public static class GoogleSpreadsheetUtils
 			Debug.Log("Null string data");
 		}
 	}
-	public static void parseArrayDataToObject2(object mObject, string arrayData)
+	public static void parseArrayDataToAdCodes(object mObject, string arrayData)
 	{
 		if (!string.IsNullOrEmpty(arrayData))
 		{

@@ -58,9 +58,9 @@ public class LevelClass : MonoBehaviour {
 		public void goNextSpot () {
 		// Keeps the reached spot before the index moves, so the tween hides it and not the next
 		// spot.
-		GameObject gg = currentSpot.gameObject;
-		Utils.playTween(gg, false, (e) => {
-			gg.SetActive(false);
+		GameObject reachedSpot = currentSpot.gameObject;
+		Utils.playTween(reachedSpot, false, (e) => {
+			reachedSpot.SetActive(false);
 		}, true);
 		currentSpotIndex++;
 		currentSpot.setFocus (true);

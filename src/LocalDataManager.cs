@@ -21,11 +21,11 @@ public class LocalDataManager : CustomUnitySingletonPersistent<LocalDataManager>
 		});
 		GoogleSpreadsheetUtils.getDataFromSpreadsheet(this, 1, "AdCodes", spreadsheetId, spreadsheetPass, result =>
 		{
-			GoogleSpreadsheetUtils.parseArrayDataToObject2(localData, result.responseString);
+			GoogleSpreadsheetUtils.parseArrayDataToAdCodes(localData, result.responseString);
 		});
 		GoogleSpreadsheetUtils.getDataFromSpreadsheet(this, 2, "ItemPrices", spreadsheetId, spreadsheetPass, result =>
 		{
-			GoogleSpreadsheetUtils.parseArrayDataToList2(ref localData.localItemsSettings.carSkinsPrices, result.responseString);
+			GoogleSpreadsheetUtils.parseArrayDataToPriceList(ref localData.localItemsSettings.carSkinsPrices, result.responseString);
 		});
 	}
 }

@@ -126,7 +126,7 @@ public class RuleTests : SceneTest
 		GoogleSpreadsheetUtils.parseArrayDataToList(ref thumbs, "[{\"name\":");
 		Assert.Equal("A", thumbs.Single().name);
 		var prices = new[] { new LocalDataObject.LocalItemsSettings.ItemPrices { priceDiamonds = 5 } };
-		GoogleSpreadsheetUtils.parseArrayDataToList2(ref prices, "[{\"key\":\"Car0\",\"value1\":\"\",\"value2\":\"2\"}]");
+		GoogleSpreadsheetUtils.parseArrayDataToPriceList(ref prices, "[{\"key\":\"Car0\",\"value1\":\"\",\"value2\":\"2\"}]");
 		Assert.Equal(5, prices.Single().priceDiamonds);
 
 		var dictionary = new Dictionary<string, Dictionary<string, string>>();
