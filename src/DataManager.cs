@@ -98,8 +98,7 @@ public class DataManager : BaseDataManager {
 
 	public bool isLastLevel {
 		get {
-			// 5 is the last level index when there are 6 levels per pack.
-			return currentLevel == 5 && currentPack == maxPacks-1;
+			return currentLevel == levelsPerPack-1 && currentPack == maxPacks-1;
 		}
 	}
 

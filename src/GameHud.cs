@@ -222,7 +222,7 @@ public class GameHud : CustomUnitySingleton<GameHud> {
         }
         else
         {
-            levelTime = levelTime >= 10 ? levelTime - 10 : 0;   
+            levelTime = levelTime >= BONUS_TIME ? levelTime - BONUS_TIME : 0;   
         }
 
         health = DataManager.Instance.maxHealth;
