@@ -9,8 +9,8 @@ public abstract class CustomUnitySingleton<T> : MonoBehaviour where T : Componen
     public static T Instance
     {
 		get{
-			// Cast to T so Unity's overloaded null check treats destroyed objects as null.
-			if ((T)_instance == null)
+			// Unity's overloaded null check treats destroyed objects as null.
+			if (_instance == null)
 			{
 				_instance = FindObjectOfType<T>();
 			}
@@ -21,7 +21,7 @@ public abstract class CustomUnitySingleton<T> : MonoBehaviour where T : Componen
 	public virtual void Awake()
     {
 		// A second copy keeps running but does not replace the first or run CustomAwake.
-		if ((T)_instance == null)
+		if (_instance == null)
 		{
 			_instance = this as T;
 			hasInstance = true;

@@ -9,7 +9,7 @@ public abstract class CustomUnitySingletonPersistent<T> : MonoBehaviour where T 
 	public static T Instance
     {
 		get{
-			if ((T)_instance == null)
+			if (_instance == null)
 			{
 				_instance = FindObjectOfType<T>();
 			}
@@ -21,7 +21,7 @@ public abstract class CustomUnitySingletonPersistent<T> : MonoBehaviour where T 
 		// Runs before the duplicate check, so duplicates are marked too, then destroyed at once.
 		DontDestroyOnLoad(gameObject);
 
-		if ((T)_instance == null)
+		if (_instance == null)
 		{
 			_instance = this as T;
 			hasInstance = true;
