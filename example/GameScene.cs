@@ -79,7 +79,7 @@ public static class GameScene
 		garage.carsArray = Enumerable.Range(0, carCount).Select(i => obj("GarageCar" + i, garage.garageObject.transform, false)).ToArray();
 		garage.camera = add<VehicleCameraController>("GarageCamera", garage.garageObject.transform);
 
-		// The game screen: the HUD and its panels, each button wired to its job.
+		// The game screen: the HUD and its panels, each button wired to its handler.
 		var hud = add<GameHud>("GameScreen", ui.transform, false);
 		hud.hudPanel = obj("HUD", hud.transform);
 		hud.timeLabel = text("TimeLabel", hud.hudPanel, string.Empty);

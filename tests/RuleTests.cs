@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
-/// <summary>The rules that the jobs rest on.</summary>
+/// <summary>The rules that gameplay rests on.</summary>
 public class RuleTests : SceneTest
 {
 	[Fact]

@@ -6,8 +6,8 @@ using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
-/// <summary>One test a job of the game, played through the start's scene.</summary>
-public class JobTests : SceneTest
+/// <summary>One test for each thing the game does, played through the start's scene.</summary>
+public class GameplayTests : SceneTest
 {
 	[Fact]
 	public void GarageLeftAndRightMoveThroughTheCarsAndLockThoseFromMaxCars()
