@@ -365,11 +365,10 @@ public static class GoogleSpreadsheetUtils
 					isLoading = true;
 					break;
 				}
-                else if (result.status == GetDataResult.EndStatus.SUCCESS && !checkLoadedWWW(result, loadQueue[i], 0.0f))
+                else if (result.status == GetDataResult.EndStatus.SUCCESS)
                 {
-                    loadQueue.RemoveAt(i);
-                    // A failed request keeps its error while the others are still waited for.
-                    continue;
+                    // Checked only until one fails, so the first error is kept while the rest are waited for.
+                    checkLoadedWWW(result, loadQueue[i], 0.0f);
                 }
                 loadQueue.RemoveAt(i);
 			}
